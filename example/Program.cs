@@ -19,8 +19,9 @@ palm.gameObject.layer = handLayer;
 hand.palmTransform = palm.transform;
 
 var cup = Box("Cup", new Vector3(0.4f, 1.2f, 0.6f), new Vector3(0.1f, 0.1f, 0.1f), null).gameObject.AddComponent<Grabbable>();
-new GameObject("MeshCenter").transform.parent = cup.transform;
-cup.transform.Find("MeshCenter").position = cup.transform.position;
+var meshCenter = new GameObject("MeshCenter").transform;
+meshCenter.parent = cup.transform;
+meshCenter.position = cup.transform.position;
 Box("Card", new Vector3(0.4f, 1.2f, 0.5f), new Vector3(0.1f, 0.1f, 0.02f), null);
 
 var door = Box("Door", new Vector3(-0.5f, 1, 1), new Vector3(0.8f, 2, 0.05f), null).gameObject.AddComponent<Grabbable>();

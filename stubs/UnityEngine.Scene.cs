@@ -11,10 +11,12 @@ namespace UnityEngine
     {
         public static T[] FindObjectsOfType<T>() => GameObject.scene.SelectMany(o => o.components.OfType<T>()).ToArray();
 
+        // A game object leaves the scene with everything below it.
         public static void Destroy(Object obj)
         {
-            foreach (var t in (obj as GameObject)?.GetComponentsInChildren<Transform>() ?? new Transform[0])
-                GameObject.scene.Remove(t.gameObject);
+            if (obj is GameObject gameObject)
+                foreach (var t in gameObject.GetComponentsInChildren<Transform>())
+                    GameObject.scene.Remove(t.gameObject);
         }
     }
 

@@ -5,6 +5,9 @@ namespace Legent
 {
     public class AutoHandGrab
     {
+        // The debug objects and materials of the last ray drawn.
+        private static Object[] debugObjects = new Object[0];
+
         /// <summary>
         /// Customized grab function for releasing bug, simulating the logic in Hand.Raycast and Hand.OnTriggerStay
         /// DO NOT MODIFY AUTOHAND CODE DIRECTLY FOR FINISHING THIS!
@@ -108,11 +111,15 @@ namespace Legent
                 }
 
                 #region drawDebug for visualizing the ray
-                // Every call adds three scene objects. The direction is not normalized, so the
-                // line is 10 times the palm-to-aim distance: an aim point 0.3 m away draws a 3 m
-                // line.
+                // Every call replaces the last call's three scene objects. The direction is not
+                // normalized, so the line is 10 times the palm-to-aim distance: an aim point 0.3 m
+                // away draws a 3 m line.
                 Vector3 lineStart = ray.origin;
                 Vector3 lineEnd = ray.origin + ray.direction * 10f;
+                foreach (var debugObject in debugObjects)
+                {
+                    Object.Destroy(debugObject);
+                }
 
                 GameObject lineStartObj = new GameObject("RAY START");
                 MeshFilter lineStartMeshFilter = lineStartObj.AddComponent<MeshFilter>();
@@ -142,6 +149,7 @@ namespace Legent
                 line.endColor = Color.red;
                 line.SetPosition(0, lineStart);
                 line.SetPosition(1, lineEnd);
+                debugObjects = new Object[] { lineStartObj, lineEndObj, lineObj, lineStartMeshRenderer.sharedMaterial, lineEndMeshRenderer.sharedMaterial, line.sharedMaterial };
                 #endregion
 
                 // If nothing matched, this passes a zero point, a zero normal and a null collider.

@@ -141,6 +141,7 @@ namespace UnityEngine
     public class MeshRenderer : Component
     {
         public Material material;
+        public Material sharedMaterial => material;
     }
 
     public struct Color
@@ -156,6 +157,7 @@ namespace UnityEngine
 
         public float startWidth, endWidth;
         public Material material;
+        public Material sharedMaterial => material;
         public Color startColor, endColor;
 
         public int positionCount

@@ -80,6 +80,8 @@ namespace Legent.Tests
             var empty = MakeHand(V(0, 0, 0), plate);
             AutoHandGrab.Grab(empty, null);
             Assert.Null(empty.holdingObj);
+            // The second ray replaced the first one's debug objects.
+            Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.name.StartsWith("RAY ")));
         }
 
         [Fact]

@@ -138,11 +138,13 @@ namespace UnityEngine
         public Mesh mesh;
     }
 
-    public class MeshRenderer : Component
+    public class Renderer : Component
     {
         public Material material;
         public Material sharedMaterial => material;
     }
+
+    public class MeshRenderer : Renderer { }
 
     public struct Color
     {
@@ -151,13 +153,11 @@ namespace UnityEngine
         public static Color red => new Color { r = 1, a = 1 };
     }
 
-    public class LineRenderer : Component
+    public class LineRenderer : Renderer
     {
         Vector3[] positions = new Vector3[0];
 
         public float startWidth, endWidth;
-        public Material material;
-        public Material sharedMaterial => material;
         public Color startColor, endColor;
 
         public int positionCount

@@ -10,11 +10,11 @@ namespace Legent.Tests
     {
         public static Vector3 V(float x, float y, float z) => new Vector3(x, y, z);
 
-        public static GameObject Make(string name, Vector3 position, Transform parent = null, float size = 0.2f)
+        public static GameObject Make(string name, Vector3 position, Transform parent = null)
         {
             var obj = new GameObject(name);
             obj.transform.position = position;
-            obj.transform.localScale = V(size, size, size);
+            obj.transform.localScale = V(0.2f, 0.2f, 0.2f);
             obj.transform.parent = parent;
             return obj;
         }

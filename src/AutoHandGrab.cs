@@ -164,7 +164,7 @@ namespace Legent
         /// </summary>
         internal static Vector3 GetClosestPoint(Collider[] colliders, Vector3 palmPosition)
         {
-            float num = float.MaxValue;
+            float minDistance = float.MaxValue;
             Vector3 point = Vector3.positiveInfinity;
             for (int i = 0; i < colliders.Length; ++i)
             {
@@ -175,9 +175,9 @@ namespace Legent
                 {
                     Vector3 closestPoint = colliders[i].ClosestPoint(palmPosition);
                     float closestDistance = Vector3.Distance(palmPosition, closestPoint);
-                    if (closestDistance < num)
+                    if (closestDistance < minDistance)
                     {
-                        num = closestDistance;
+                        minDistance = closestDistance;
                         point = closestPoint;
                     }
                 }

@@ -66,14 +66,14 @@ namespace Legent
 
                 // RaycastAll returns hits in no set order, hence the sort by distance. Trigger
                 // colliders are ignored.
-                var rays = Physics.RaycastAll(ray, float.PositiveInfinity, handMask, QueryTriggerInteraction.Ignore);
-                // after sorted, rays[0] is the closest, i.e. the object to be grabbed
-                rays = rays.OrderBy(candidate => Vector3.Distance(ray.origin, candidate.point)).ToArray();
+                var hits = Physics.RaycastAll(ray, float.PositiveInfinity, handMask, QueryTriggerInteraction.Ignore);
+                // after sorted, hits[0] is the closest, i.e. the object to be grabbed
+                hits = hits.OrderBy(candidate => Vector3.Distance(ray.origin, candidate.point)).ToArray();
 
                 // A zero direction or no hits leaves hit as the default struct.
-                if (ray.direction != Vector3.zero && rays.Length != 0)
+                if (ray.direction != Vector3.zero && hits.Length != 0)
                 {
-                    foreach (var possibleHit in rays)
+                    foreach (var possibleHit in hits)
                     {
                         var possibleHitObj = possibleHit.collider.gameObject;
 

@@ -44,7 +44,7 @@ namespace Legent
                 }
 
 
-                ray.origin = hand.palmTransform.transform.position;
+                ray.origin = hand.palmTransform.position;
 
                 // if hand.palmTransform.forward is used, the ray will hit other objects
                 Vector3 rayEnd;
@@ -61,7 +61,7 @@ namespace Legent
                     rayEnd = hand.selectedGrabbable.GetComponent<Open>().GetHandlePosition(hand.transform.position).Item1;
                 }
 
-                ray.direction = rayEnd - hand.palmTransform.transform.position;
+                ray.direction = rayEnd - hand.palmTransform.position;
                 #endregion
 
                 // RaycastAll returns hits in no set order, hence the sort by distance. Trigger

@@ -241,7 +241,7 @@ namespace Legent
         public float DistanceToEnd()
         {
             // This is measured from the target's actual position, not from elapsed time.
-            return Vector3.Distance(target.transform.position, end.position);
+            return Vector3.Distance(target.position, end.position);
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace Legent
                     return CalculateBezierPoint(progress, start.position, middle.position, end.position);
                 } else
                 {
-                    return (1f - progress) * start.transform.position + progress * end.position;
+                    return (1f - progress) * start.position + progress * end.position;
                 }
             }
         }

@@ -94,9 +94,8 @@ namespace Legent
             TOTAL_TIME = (float) Math.Sqrt(distance) * 0.5f;
 
             // Speed of hand movement and rotation
-            float distanceInterval = distance;
             float angleInterval = Quaternion.Angle(start.rotation, end.rotation);
-            handMovingSpeed = distanceInterval / TOTAL_TIME;
+            handMovingSpeed = distance / TOTAL_TIME;
             // Rotation speed is set so RotateTowards covers the whole start-to-end angle in
             // TOTAL_TIME.
             handRotatingSpeed = angleInterval / TOTAL_TIME;
@@ -146,9 +145,8 @@ namespace Legent
 
             TOTAL_TIME = (float) Math.Sqrt(totalDistance) * 0.5f;
 
-            float distance = totalDistance;
             float angle = Quaternion.Angle(start.rotation, end.rotation);
-            handMovingSpeed = distance / TOTAL_TIME;
+            handMovingSpeed = totalDistance / TOTAL_TIME;
             handRotatingSpeed = angle / TOTAL_TIME;
 
             target.position = _start.position;
